@@ -47,7 +47,7 @@ public class LineManager : MonoBehaviour {
 		line[currentLine].SetLine(startPoint, endPointEnd, currentLine);
 	}
 
-	public void DrawLineFromTo(Vector3 startPoint, Vector3 endPoint, bool forward, int type){
+	public void DrawLineFromTo(Vector3 startPoint, Vector3 endPoint, bool forward, bool active, int type){
 		startPoint.z = -0.1f;
 		endPoint.z = -0.1f;
 		currentStartPoint = startPoint;
