@@ -4,7 +4,10 @@ using System.IO;
 // Points the game's settings at the test's own files.
 public static class Play {
 
-	public static void NewPrefs() {
+	// New PlayerPrefs, the shipped data and an English system.
+	public static void Fresh() {
+		Environment.SetEnvironmentVariable("LANG", "C");
+		Language.Init();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.GetTempFileName());
 		File.Delete(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS"));
