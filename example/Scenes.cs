@@ -10,8 +10,8 @@ public static class Scenes {
 	public static void Register() {
 		Host.scenes["loader"] = Loader;
 		Host.scenes["mainmenu"] = MainMenuScene;
-		Host.scenes["main"] = Main;
-		Host.scenes["Contest"] = Contest;
+		Host.scenes["main"] = MainScene;
+		Host.scenes["Contest"] = ContestScene;
 	}
 
 	static GameObject Obj(string name, Transform parent, float x, float y, float z, params Type[] components) {
@@ -94,7 +94,7 @@ public static class Scenes {
 		NewText("loadingCanvasText", NewCanvas("LoadingCanvas", null, 0, 0, RenderMode.ScreenSpaceOverlay).transform);
 	}
 
-	static void Main() {
+	static void MainScene() {
 		GameObject camera = Obj("Main Camera", null, 0, 0, -10, typeof(Camera), typeof(AudioListener), typeof(Game), typeof(Controller));
 		Game game = camera.GetComponent<Game>();
 		Controller controller = camera.GetComponent<Controller>();
@@ -217,7 +217,7 @@ public static class Scenes {
 		controller.gui = gui;
 	}
 
-	static void Contest() {
+	static void ContestScene() {
 		SubmitContest form = Obj("Contest", null, 0, 0, 0, typeof(SubmitContest)).GetComponent<SubmitContest>();
 		Transform canvas = NewCanvas("ContestCanvas", null, 0, 0, RenderMode.ScreenSpaceOverlay).transform;
 		InputField[] fields = new InputField[4];
