@@ -52,8 +52,8 @@ public static class Play {
 
 	// Swipes the menu to the level's set and taps its button; the level has started when this returns.
 	public static string OpenLevel(int level) {
-		while(GameObject.Find("MainMenu").transform.position.x < 6 * ((level - 1) / 20 + 1) - 1) {
-			Do("drag 600 640 100 640", "wait 1");
+		for(float x; (x = GameObject.Find("MainMenu").transform.position.x - 6 * ((level - 1) / 20 + 1)) * x > 1;) {
+			Do(x < 0 ? "drag 600 640 100 640" : "drag 100 640 600 640", "wait 1");
 		}
 		return Do("tap " + At(GameObject.Find(level + "").transform.position, "MainMenu"), "wait 3");
 	}
@@ -70,7 +70,13 @@ public static class Play {
 		return Do("drag " + At(from) + " " + At(to));
 	}
 
+	public static Game Game { get { return UnityEngine.Object.FindObjectsOfType<Game>()[0]; } }
+
 	public static bool Lit(string component) {
-		return Component(component).renderer.material == UnityEngine.Object.FindObjectsOfType<Game>()[0].componentMaterialActive;
+		return Component(component).renderer.material == Game.componentMaterialActive;
+	}
+
+	public static string Tap(string name) {
+		return Do("tap " + At(GameObject.Find(name).transform.position));
 	}
 }
