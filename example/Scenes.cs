@@ -59,7 +59,6 @@ public static class Scenes {
 		camera.GetComponent<Camera>().orthographicSize = 4;
 		MainMenu menu = camera.GetComponent<MainMenu>();
 		Transform back = Obj("Background", null, 0, 100, 0).transform;
-		menu.backgroundTransform = back;
 		menu.textPlay = Obj("TextPlay", back, 0, 1, 0, typeof(TextMesh)).GetComponent<TextMesh>();
 		menu.textInfo = Obj("TextInfo", back, 0, -1, 0, typeof(TextMesh)).GetComponent<TextMesh>();
 		menu.backgroundSetTransform = new Transform[4];

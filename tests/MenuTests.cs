@@ -41,6 +41,7 @@ public class MenuTests {
 		Assert.NotNull(GameObject.Find("MainMenu"));
 		Assert.Equal(1, Play.Component("Component_0").GetAllConnectors().Length / 2);
 		Assert.False(GameObject.Find("LoadingCanvas").GetComponent<Canvas>().enabled);
+		Assert.Same(Play.Game.styleBackgroundMaterial[0], Play.Game.backgroundRenderer.material);
 		Assert.Equal("LEVEL 1", GameObject.Find("LevelNumber").GetComponent<TextMesh>().text);
 		Assert.True(GameObject.Find("DragHelp").GetComponent<Renderer>().enabled);
 	}

@@ -95,18 +95,16 @@ namespace UnityEngine {
 	public class Material : Object {
 		Dictionary<string, object> values = new Dictionary<string, object>();
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Color color { set { SetColor("_Color", value); } }
 
 		T Get<T>(string name, T otherwise) {
 			return values.TryGetValue(name, out object v) ? (T)v : otherwise;
 		}
 
 		public void SetColor(string name, Color c) { values[name] = c; }
-		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float f) { values[name] = f; }
 		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetTexture(string name, Texture2D t) { values[name] = t; }
-		public Texture2D GetTexture(string name) { return Get<Texture2D>(name, null); }
 		public void SetTextureOffset(string name, Vector2 offset) { values[name + " offset"] = offset; }
 		public Vector2 GetTextureScale(string name) { return Get(name + " scale", Vector2.one); }
 	}
