@@ -67,10 +67,10 @@ public static class Scenes {
 			menu.backgroundSetTransform[i].localEulerAngles = new Vector3(0, 180, 0);
 		}
 		menu.backgroundShadowTransform = new[] { Art("Shadow", back, 0, 0, 1).transform };
-		GameObject play = Host.Prefab(Obj("Play", null, 0, 0, 0, typeof(TextMesh), typeof(BoxCollider)));
+		GameObject play = Obj("Play", null, 0, 0, 0, typeof(TextMesh), typeof(BoxCollider));
 		play.layer = 12;
 		Art("PlayBackground", play.transform);
-		menu.playPrefab = play;
+		menu.playPrefab = Host.Prefab(play);
 		menu.playInactivePrefab = Host.Prefab(Art("PlayInactive", null).gameObject);
 		menu.sfxSelect = Clip("select");
 		menu.sfxSwipe = Clip("swipe");
@@ -114,13 +114,12 @@ public static class Scenes {
 		sound.sfxLevelStart = Clip("levelStart");
 
 		LineManager lineManager = Obj("LineManager", null, 0, 0, 0, typeof(LineManager)).GetComponent<LineManager>();
-		GameObject linePrefab = Host.Prefab(Obj("Line", null, 0, 0, 0, typeof(MeshFilter), typeof(Renderer), typeof(Line)));
-		Line line = linePrefab.GetComponent<Line>();
-		line.capStart = Art("CapStart", linePrefab.transform).transform;
-		line.capEnd = Art("CapEnd", linePrefab.transform).transform;
+		Line line = Obj("Line", null, 0, 0, 0, typeof(MeshFilter), typeof(Renderer), typeof(Line)).GetComponent<Line>();
+		line.capStart = Art("CapStart", line.transform).transform;
+		line.capEnd = Art("CapEnd", line.transform).transform;
 		line.activeMaterial = new Material();
 		line.inactiveMaterial = new Material();
-		lineManager.linePrefab = linePrefab;
+		lineManager.linePrefab = Host.Prefab(line.gameObject);
 
 		HelpOverlay help = Obj("HelpOverlay", null, 0, 0, 0, typeof(ParticleSystem), typeof(HelpOverlay)).GetComponent<HelpOverlay>();
 		help.helpArrowPrefab = Host.Prefab(Art("HelpArrow", null).gameObject);
