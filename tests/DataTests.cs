@@ -27,22 +27,21 @@ public class DataTests {
 
 	static string Current(int count) {
 		return string.Join(" ", Enumerable.Range(0, count).Select(i => Levels.GetCurrentComponentIsEmpty(i) + "," + Levels.GetCurrentComponentIsBlank(i) + ","
-			+ Levels.GetCurrentComponentIsSwitcher(i) + "," + Levels.GetCurrentSingleAt(i) + "," + Levels.GetCurrentComponentRotation(i) + ","
+			+ Levels.GetCurrentComponentIsSwitcher(i) + "," + Levels.GetCurrentSingleAt(i) + "," + Levels.GetCurrentCenteredAt(i) + "," + Levels.GetCurrentComponentRotation(i) + ","
 			+ string.Join("", Levels.GetCurrentComponentTypes(i).Take(Levels.GetCurrentInputCountAt(i) + Levels.GetCurrentOutputCountAt(i))) + "/" + Levels.GetCurrentInputCountAt(i)))
 			+ " start " + string.Join("", Levels.GetCurrentStartComponentTypes().Take(Levels.GetCurrentStartComponentOutputCount()))
 			+ " end " + string.Join("", Levels.GetCurrentEndComponentTypes().Take(Levels.GetCurrentEndComponentInputCount()));
 	}
 
-	[Theory]
-	[InlineData(45)]
-	[InlineData(50)]
-	[InlineData(61)]
-	public void SavedLevelLoadsBackTheSame(int level) {
-		Play.Fresh();
-		string shipped = Current(Levels.LoadLevel(level));
-		Play.NewDataPath();
-		Levels.SaveLevel(level);
-		Assert.Equal(shipped, Current(Levels.LoadLevel(level)));
+	[Fact]
+	public void SavedLevelsLoadBackTheSame() {
+		for(int level = 1; level <= 80; level++) {
+			Play.Fresh();
+			string shipped = Current(Levels.LoadLevel(level));
+			Play.NewDataPath();
+			Levels.SaveLevel(level);
+			Assert.Equal(shipped, Current(Levels.LoadLevel(level)));
+		}
 	}
 
 	[Fact]
