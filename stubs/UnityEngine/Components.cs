@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: cameras, physics, renderers, meshes, particles, audio and canvases.
-// Nothing is drawn: each part keeps what it is given, and audio prints what it plays.
+// Nothing is drawn: renderers, materials and meshes keep what they are given, and audio prints what it plays.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -137,12 +137,10 @@ namespace UnityEngine {
 	}
 
 	public class ParticleSystem : Component {
-		public int particleCount;
-
-		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color color) { particleCount++; }
+		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color color) { }
 		public void Play() { }
 		public void Stop() { }
-		public void Clear() { particleCount = 0; }
+		public void Clear() { }
 	}
 
 	public class AudioClip : Object {

@@ -138,7 +138,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public static void Frame() {
+		static void Frame() {
 			if(quit) {
 				return;
 			}
