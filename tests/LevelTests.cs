@@ -53,6 +53,31 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void LevelWhoseRowsEndPastEntry31IsBuiltWhole() {
+		Play.Fresh();
+		Play.NewDataPath();
+		System.IO.File.WriteAllText(Environment.GetEnvironmentVariable("UNITY_DATA_PATH") + "/Resources/Levels/level1.xml", "<level><start><out>0</out><out>0</out></start>" + string.Concat(Enumerable.Repeat("<component single=\"True\"><in>2</in><out>3</out></component>", 36)) + "<end><in>1</in><in>1</in></end></level>");
+		Play.Start();
+		Assert.DoesNotContain("Exception", Play.OpenLevel(1));
+		Assert.Equal(2, Play.Component("End").GetAllConnectors().Length);
+	}
+
+	[Fact]
+	public void RowsOfTheNextLevelStartDark() {
+		Open(21);
+		Play.Wire(P("Start", 0), P("Component_0", 1));
+		Play.Wire(P("Start", 1), P("Component_0", 0));
+		Play.Wire(P("Component_0", 3), P("Component_1", 0));
+		Play.Wire(P("Component_0", 2), P("Component_2", 0));
+		Play.Wire(P("Component_1", 1), P("End", 0));
+		Assert.Contains("Reading Levels/level22", Play.Wire(P("Component_2", 1), P("End", 1)) + Play.Do("wait 5", "click RightButton"));
+		Play.Wire(P("Start", 0), P("Component_0", 0));
+		Assert.Same(Play.Game.componentMaterialBlankActive, Play.Component("Component_1").renderer.material);
+		Play.Do("drag " + Play.At(P("Component_0", 0)) + " 360 640");
+		Assert.Same(Play.Game.componentMaterialBlank, Play.Component("Component_1").renderer.material);
+	}
+
+	[Fact]
 	public void ComponentWithTwoInputsLightsOnlyWhenBothCarrySignal() {
 		Open(14);
 		Play.Wire(P("Start", 0), P("Component_0", 0));

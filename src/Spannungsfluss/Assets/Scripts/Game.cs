@@ -266,7 +266,7 @@ public class Game : MonoBehaviour {
 			if(nextX > 1.5f) {
 				nextX = 0;
 				nextY++;
-				activeComponentsInRow[i] = 0;
+				activeComponentsInRow[nextY-1] = 0;
 			}
 		}
 		
