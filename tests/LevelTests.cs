@@ -117,6 +117,21 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void SwitcherHandsBackTheLinesOfTheWiresItUnplugs() {
+		Open(61);
+		string switcher = "tap " + Play.At(Play.Component("Component_0").transform.GetChild(0));
+		Play.Do(switcher, "tap " + Play.At(Play.Component("Component_2").transform.GetChild(0)));
+		Play.Wire(P("Start", 0), P("Component_0", 0));
+		for(int round = 0; round < 30; round++) {
+			Play.Do(switcher, switcher);
+			Play.Wire(P("Start", 0), P("Component_0", 0));
+		}
+		Play.Wire(P("Component_0", 1), P("Component_2", 0));
+		Assert.False(P("Start", 0).isFree || P("Component_0", 1).isFree);
+		Assert.NotEqual(P("Start", 0).wire.GetIndex(), P("Component_0", 1).wire.GetIndex());
+	}
+
+	[Fact]
 	public void DragOnEmptySpaceScrollsWithinTheLevelAndSnaps() {
 		Open(61);
 		Transform camera = GameObject.Find("Main Camera").transform;

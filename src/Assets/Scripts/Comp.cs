@@ -311,7 +311,7 @@ public class Comp : MonoBehaviour {
 		bool cActive = c.isActive;
 
 		c.UpdateInputs(false, otherActive, cActive, true);
-		c.wire.Drop();
+		game.lineManager.DropLine(c.wire.GetIndex());
 
 	}
 
