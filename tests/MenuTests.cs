@@ -51,6 +51,7 @@ public class MenuTests {
 		Play.Fresh();
 		Play.Start();
 		Play.Do("tap 648 1184");
+		Play.Do("drag 648 900 648 1184");
 		Assert.False(Settings.GetSFXOn());
 		Assert.Contains("dataSFXOn=0", File.ReadAllText(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")));
 		string played = Play.OpenLevel(1) + Play.Wire(Play.Plug("Start", 0), Play.Plug("Component_0", 0));

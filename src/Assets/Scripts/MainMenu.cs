@@ -141,6 +141,8 @@ public class MainMenu : MonoBehaviour {
 
 			if(Input.GetMouseButtonDown(0)){
 
+				buttonTouched = false;
+				loudspeakerTouched = false;
 				Ray ray = camera.ScreenPointToRay(Input.mousePosition);
 				RaycastHit hit;
 				if (Physics.Raycast(ray, out hit, 99)) {
