@@ -145,7 +145,7 @@ public class Comp : MonoBehaviour {
 
 	private void CreatePlug(int type, bool isInput, int index) {
 
-		GameObject plugObject = (GameObject)Instantiate(plugPrefabs[type]) as GameObject;
+		GameObject plugObject = Instantiate(plugPrefabs[type]) as GameObject;
 		Connector connectorScript = plugObject.GetComponent<Connector>();
 		connectorScript.preciseType = type;
 		if(type != 3) {
@@ -246,7 +246,7 @@ public class Comp : MonoBehaviour {
 
 	private void CreateSwitcher() {
 		
-		GameObject switcherObject = (GameObject)Instantiate(switcherPrefab) as GameObject;
+		GameObject switcherObject = Instantiate(switcherPrefab) as GameObject;
 		switcherTransform = switcherObject.transform;
 		
 		switcherTransform.parent = transform;		

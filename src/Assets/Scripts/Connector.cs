@@ -40,7 +40,7 @@ public class Connector : MonoBehaviour {
 
 		if(endComponent) {
 
-			GameObject plugOverlay = (GameObject)Instantiate(plugBackgroundPrefab, transform.position + Vector3.forward * 0.005f, Quaternion.Euler(0,180,0)) as GameObject;
+			GameObject plugOverlay = Instantiate(plugBackgroundPrefab, transform.position + Vector3.forward * 0.005f, Quaternion.Euler(0,180,0)) as GameObject;
 			plugOverlay.transform.parent = transform;
 
 			plugBackgroundRenderer = plugOverlay.renderer;

@@ -125,8 +125,8 @@ public class Game : MonoBehaviour {
 
 		sound.SetStyle(style, lastLevel);
 
-		float width = (float)Screen.width / (float)Screen.dpi;
-		float hight = (float)Screen.height / (float)Screen.dpi;
+		float width = Screen.width / Screen.dpi;
+		float hight = Screen.height / Screen.dpi;
 		float dgl = Mathf.Sqrt(width * width + hight * hight);
 		
 		GetComponent<Camera>().orthographicSize = (dgl < 8.0f) ? 4.15f : 5.0f;
