@@ -322,7 +322,7 @@ public class Game : MonoBehaviour {
 
 	public void StartDrawWire (int type, bool isInput, Comp parent) {
 		for(int i=0; i<allConnectors.Length; i++) {
-			bool highlight = allConnectors[i].HighlightOn(type, isInput, parent);
+			allConnectors[i].HighlightOn(type, isInput, parent);
 		}
 	}
 

@@ -115,7 +115,7 @@ public static class Levels {
 			currentComponentCount = counter+1;
 		} else {
 			Debug.Log("File not found. Creating random.");
-			int c = SetRandomLevel(99);
+			SetRandomLevel(99);
 		}
 		return currentComponentCount;
 	}

@@ -24,7 +24,6 @@ public class Line : MonoBehaviour {
 		meshFilter = GetComponent<MeshFilter>();
 		mesh = new Mesh();
 		meshFilter.mesh = mesh;
-		Mesh m = new Mesh();
 		
 		renderer.material = inactiveMaterial;
 		capStart.renderer.material = inactiveMaterial;
