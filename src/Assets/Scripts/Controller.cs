@@ -14,7 +14,7 @@ public class Controller : MonoBehaviour {
 	bool draggingScreen = false;				// true when dragging the screen
 	bool isDraggingInput;						// true when dragging the input (left side) wire
 	bool touchingStopButton = false;			// true when the player has touched the exit level button
-	bool touchingRevertButon = false;			// true when the player has touched the revert/start level button
+	bool touchingRevertButton = false;			// true when the player has touched the revert/start level button
 	bool touchingSwitcher = false;
 	
 	Vector3 touchStartPosition;
@@ -114,7 +114,7 @@ public class Controller : MonoBehaviour {
 							sound.PlaySFXSelect();
 							
 						}else if(hit.collider.name == "RevertButton"){
-							touchingRevertButon = true;
+							touchingRevertButton = true;
 							lastButtonMaterial = hit.collider.renderer.material;
 							
 							lastButtonMaterial.color = new Color(0.5f, 0.5f, 0.4f, 1);
@@ -163,7 +163,7 @@ public class Controller : MonoBehaviour {
 	
 					helpOverlay.HideDragPositionMarker();
 					game.EndDrawWire(); // notify the game that the drawing has ended (to make components gray again)
-				}else if(touchingStopButton || touchingRevertButon){
+				}else if(touchingStopButton || touchingRevertButton){
 					RaycastHit hit;
 					Ray ray;				
 					ray = camera.ScreenPointToRay(Input.mousePosition);
@@ -197,7 +197,7 @@ public class Controller : MonoBehaviour {
 				draggingWire = false;
 				draggingScreen = false;
 				
-				touchingRevertButon = false;
+				touchingRevertButton = false;
 				touchingStopButton = false;
 				touchingSwitcher = false;
 				
@@ -220,8 +220,8 @@ public class Controller : MonoBehaviour {
 					}
 					draggingScreenSpeed = 0;
 					closestValue = Mathf.Clamp(closestValue, levelBottom, levelTop);
-					int i = 10;
-					transform.position = (1-Time.deltaTime*i) * transform.position + Time.deltaTime*i*(new Vector3(transform.position.x, closestValue, transform.position.z));	
+					int speed = 10;
+					transform.position = (1-Time.deltaTime*speed) * transform.position + Time.deltaTime*speed*(new Vector3(transform.position.x, closestValue, transform.position.z));	
 				}
 				
 				

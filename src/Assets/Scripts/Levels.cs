@@ -244,9 +244,9 @@ public static class Levels {
 		currentComponentCount = 0; 
 		while(currentRowCounter < maxRowCounter){
 			currentComponentData[currentComponentCount] = new ComponentData();
-			float inverseCurrentRow = currentRow-Mathf.Floor(currentRow);
-			currentComponentData[currentComponentCount].switcher = (Random.value < 0.2f)&&(inverseCurrentRow == 0) ? true : false;
-			currentComponentData[currentComponentCount].single = (currentComponentData[currentComponentCount].switcher == false)&&(Random.value > 0.3f || (inverseCurrentRow != 0)) ? true : false;
+			float positionInRow = currentRow-Mathf.Floor(currentRow);
+			currentComponentData[currentComponentCount].switcher = (Random.value < 0.2f)&&(positionInRow == 0) ? true : false;
+			currentComponentData[currentComponentCount].single = (currentComponentData[currentComponentCount].switcher == false)&&(Random.value > 0.3f || (positionInRow != 0)) ? true : false;
 			int inCount = 1;
 			int outCount = 1;
 			currentComponentData[currentComponentCount].empty = (Random.value > 0.1f || currentComponentData[currentComponentCount].switcher) ? false : true;
